@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+
+namespace EVTANEX
+{
+    /// <summary>
+    /// Reads and writes the app's settings and device-ID list as "key,value" text lines under the
+    /// Inventory folder.
+    /// </summary>
+    class config
+    {
+        core_class core_c;
+        public globals_class g { get; set; }
+        public config()
+        {
+            core_c = new core_class();
+
+        }
+
+        /// <summary>
+        /// Only the two known keys are acted on; other lines are ignored. A line with no comma
+        /// throws at comma_split[1], which read_software_configuration turns into return 1.
+        /// </summary>
+        public void interpret_configuration_line(string cfg_line)
+        {
+            string[] comma_split = cfg_line.Split(',');
+            if (comma_split[0].Equals("Irradiance Threshold Low"))
+            {
+                g.set_irr_threshold_low(comma_split[1]);
+            }
+            if (comma_split[0].Equals("Device ID"))
+            {
+                g.append_dev_ids_tb_contents(comma_split[1] + "\r\n");
+            }
+        }
+
+        public int write_software_configuration()   //writes device configuration to hard drive
+        {
+            try
+            {
+                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_config", "txt", false);
+                StreamWriter sw = new StreamWriter(folderPath, false);
+                sw.WriteLine("Irradiance Threshold Low," + g.get_irr_threshold_low());
+
+                // The ID text uses "\r\n" separators, so splitting on '\n' leaves a trailing '\r'
+                // on each entry and an empty last entry, both of which get written as "Device ID,"
+                // lines.
+                var dev_ids = g.get_dev_ids_tb_contents().Split('\n').ToList();
+                for (int i = 0; i < dev_ids.Count; i++)
+                {
+                    sw.WriteLine("Device ID," + dev_ids[i]);
+                }
+                sw.Close();
+            }
+            catch
+            {
+                return 1;
+            }
+            return 0;
+        }
+
+        public int read_software_configuration()   //reads device configuration from hard drive
+        {
+            // Cleared before reading so IDs from the file replace, not add to, the current list;
+            // on a read failure the list stays empty.
+            g.set_dev_ids_tb_contents(null);
+            try
+            {
+                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_config", "txt", false);
+                StreamReader sw = new StreamReader(folderPath);
+                string input_line;
+                while ((input_line = sw.ReadLine()) != null)
+                {
+                    interpret_configuration_line(input_line);
+                }
+                sw.Close();
+            }
+            catch
+            {
+                return 1;
+            }
+
+            return 0;
+        }
+
+        public int read_device_ids_from_file() //for debugging purposes
+        {
+            try
+            {
+                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_device_ids", "txt", false);
+                StreamReader sw = new StreamReader(folderPath);
+                // Cleared only once the file has opened, so a missing file keeps the current list.
+                g.set_dev_ids_tb_contents(null);
+                string input_line;
+                while ((input_line = sw.ReadLine()) != null)
+                {
+                    g.append_dev_ids_tb_contents(input_line + "\r\n");
+                }
+                sw.Close();
+            }
+            catch
+            {
+                return 1;
+            }
+            return 0;
+        }
+
+        public int write_device_ids_to_file()  //for debugging purposes
+        {
+            try
+            {
+                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_device_ids", "txt", false);
+                StreamWriter sw = new StreamWriter(folderPath, false);
+                var dev_ids = g.get_dev_ids_tb_contents().Split('\n').ToList();
+                for (int i = 0; i < dev_ids.Count; i++)
+                {
+                    string temp_line;
+                    // Strips the '\r' left by splitting on '\n' so each ID is written as a plain
+                    // line.
+                    temp_line = dev_ids[i].Replace("\r", "");
+                    sw.WriteLine(temp_line);
+                }
+                sw.Close();
+            }
+            catch
+            {
+                return 1;
+            }
+            return 0;
+        }
+    }
+}

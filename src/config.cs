@@ -43,10 +43,9 @@ namespace EVTANEX
                 StreamWriter sw = new StreamWriter(folderPath, false);
                 sw.WriteLine("Irradiance Threshold Low," + g.get_irr_threshold_low());
 
-                // The ID text uses "\r\n" separators, so splitting on '\n' leaves a trailing '\r'
-                // on each entry and an empty last entry, both of which get written as "Device ID,"
-                // lines.
-                var dev_ids = g.get_dev_ids_tb_contents().Split('\n').ToList();
+                // The ID text uses "\r\n" separators; empty entries are dropped so no blank
+                // "Device ID," line is written.
+                var dev_ids = g.get_dev_ids_tb_contents().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 for (int i = 0; i < dev_ids.Count; i++)
                 {
                     sw.WriteLine("Device ID," + dev_ids[i]);
@@ -112,14 +111,10 @@ namespace EVTANEX
             {
                 string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_device_ids", "txt", false);
                 StreamWriter sw = new StreamWriter(folderPath, false);
-                var dev_ids = g.get_dev_ids_tb_contents().Split('\n').ToList();
+                var dev_ids = g.get_dev_ids_tb_contents().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 for (int i = 0; i < dev_ids.Count; i++)
                 {
-                    string temp_line;
-                    // Strips the '\r' left by splitting on '\n' so each ID is written as a plain
-                    // line.
-                    temp_line = dev_ids[i].Replace("\r", "");
-                    sw.WriteLine(temp_line);
+                    sw.WriteLine(dev_ids[i]);
                 }
                 sw.Close();
             }

@@ -16,7 +16,7 @@ namespace EVTANEX
         /// </summary>
         public DatabaseFunctions(string signed_in_user)
         {
-            string connectionString = "Data Source=sql-server.example;Initial Catalog=FIELD-SQL-Database;Persist Security Info=True;User ID=<db-user>;Password=<db-password>";
+            string connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["FIELD-SQL-Database"].ConnectionString;
             sc = new SqlConnection(connectionString);
             table_suffix = "";
         } 

@@ -1,0 +1,3 @@
+CREATE TABLE [dbo].[MeterFieldData] (
+    [json_record] NVARCHAR(MAX) NULL
+);

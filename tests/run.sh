@@ -15,4 +15,5 @@ mono stubs/DeviceStandIn/bin/Debug/net48/DeviceStandIn.exe $DEVICE_PORT "$DEVICE
 device=$!
 mono stubs/SqlServerStandIn/bin/Debug/net48/SqlServerStandIn.exe 11433 sql/schema.sql &
 trap "kill $device $!" EXIT
+sleep 2   # lets the stand-ins bind their ports
 HOME=$home timeout 900 xvfb-run -a mono "$runner" tests/bin/Debug/net48/EVTANEX.Tests.dll

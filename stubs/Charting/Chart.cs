@@ -52,6 +52,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
         {
             gr.Clear(Color.White);
             StringFormat centre = new StringFormat { Alignment = StringAlignment.Center };
+            StringFormat right = new StringFormat { Alignment = StringAlignment.Far };
             float top = 2;
             foreach (Title t in Titles)
             {
@@ -62,7 +63,10 @@ namespace System.Windows.Forms.DataVisualization.Charting
             float x_left = 4;
             for (int s = 0; s < Series.Count && Legends.Count > 0; s++)
             {
-                gr.FillRectangle(new SolidBrush(palette[s % palette.Length]), x_left, legend_top + 2, 12, Font.Height - 4);
+                using (Brush swatch = new SolidBrush(palette[s % palette.Length]))
+                {
+                    gr.FillRectangle(swatch, x_left, legend_top + 2, 12, Font.Height - 4);
+                }
                 gr.DrawString(Series[s].Name, Font, Brushes.Black, x_left + 14, legend_top);
                 x_left += 24 + gr.MeasureString(Series[s].Name, Font).Width;
             }
@@ -104,7 +108,7 @@ namespace System.Windows.Forms.DataVisualization.Charting
             {
                 double y = y_min + i * y_span / 5;
                 gr.DrawLine(Pens.LightGray, plot.Left, to_y(y), plot.Right, to_y(y));
-                gr.DrawString(y.ToString("G3"), Font, Brushes.Black, new RectangleF(Font.Height + 2, to_y(y) - Font.Height / 2, plot.Left - Font.Height - 4, Font.Height + 2), new StringFormat { Alignment = StringAlignment.Far });
+                gr.DrawString(y.ToString("G3"), Font, Brushes.Black, new RectangleF(Font.Height + 2, to_y(y) - Font.Height / 2, plot.Left - Font.Height - 4, Font.Height + 2), right);
             }
             gr.DrawRectangle(Pens.Black, plot.X, plot.Y, plot.Width, plot.Height);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using Xunit;
@@ -15,8 +14,7 @@ namespace EVTANEX.Tests
         //the Baselines page of a shown main window whose wireless device list points at the device stand-in
         static Control.ControlCollection baselines_page()
         {
-            File.WriteAllText(new core_class().get_file_name(new globals_class(), "Inventory", "wireless device list", "csv", false),
-                "127.0.0.1," + Environment.GetEnvironmentVariable("DEVICE_PORT") + "\r\n");
+            File.WriteAllText(settings_tests.inventory_file("wireless device list", "csv"), "127.0.0.1," + Environment.GetEnvironmentVariable("DEVICE_PORT") + "\r\n");
             var md = new Multi_Device();
             md.Show();
             return ((TabControl)md.Controls[0]).TabPages[0].Controls;

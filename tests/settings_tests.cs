@@ -10,7 +10,7 @@ namespace EVTANEX.Tests
 {
     public class settings_tests
     {
-        static string inventory_file(string prefix, string extension)
+        internal static string inventory_file(string prefix, string extension)
         {
             return new core_class().get_file_name(new globals_class(), "Inventory", prefix, extension, false);
         }

@@ -158,8 +158,9 @@ namespace EVTANEX
             return s_return;
         }
         /// <summary>
-        /// Shifts column 0 of every row by utc_offset, writing it back in "yyyy-MM-dd HH:mm:ss"
-        /// form. The input table is changed in place because dt_out is the same object.
+        /// Shifts the first date/time column of every row by utc_offset, writing it back in
+        /// "yyyy-MM-dd HH:mm:ss" form. The input table is changed in place because dt_out is the
+        /// same object.
         /// </summary>
         public DataTable adjust_for_utc_offset(DataTable dt, TimeSpan utc_offset) //shift back/forward rawdata time by utc offset amount
         {
@@ -193,11 +194,11 @@ namespace EVTANEX
                     foreach (DataRow x_row in dt_out.Rows)
                     {
                         DateTime dt_1;
-                        // A row whose first column is not a date stops the loop, leaving earlier
+                        // A row whose date column is not a date stops the loop, leaving earlier
                         // rows already shifted.
-                        if (!DateTime.TryParse(x_row[0].ToString(), out dt_1))       //check to make sure the first column in each row is a date/time, else abort conversion
+                        if (!DateTime.TryParse(x_row[idx].ToString(), out dt_1))       //check to make sure the date/time column in each row is a date/time, else abort conversion
                             return dt;
-                        x_row.SetField<string>(0, dt_1.Add(utc_offset).ToString("yyyy-MM-dd HH:mm:ss"));   //shift the time by the utc offset -- this keeps the time in utc time
+                        x_row.SetField<string>(idx, dt_1.Add(utc_offset).ToString("yyyy-MM-dd HH:mm:ss"));   //shift the time by the utc offset -- this keeps the time in utc time
                     }
                     return dt_out;
                 }

@@ -48,13 +48,18 @@ namespace EVTANEX.Tests
         }
 
         [Fact]
-        public void adjust_for_utc_offset_shifts_column_0_only_when_there_is_a_date()
+        public void adjust_for_utc_offset_shifts_the_date_column_only_when_there_is_a_date()
         {
             var dm = new DataManipulation();
             DataTable dt = table("t", new object[] { "2026-01-05 23:30:00", "7" });
             dm.adjust_for_utc_offset(dt, TimeSpan.FromHours(1));
             Assert.Equal("2026-01-06 00:30:00", dt.Rows[0][0]);
             Assert.Equal("7", dt.Rows[0][1]);
+
+            DataTable event_first = table("t", new object[] { "7", "2026-01-05 23:30:00" });
+            dm.adjust_for_utc_offset(event_first, TimeSpan.FromHours(1));
+            Assert.Equal("7", event_first.Rows[0][0]);
+            Assert.Equal("2026-01-06 00:30:00", event_first.Rows[0][1]);
 
             DataTable no_date = table("t", new object[] { "x", "y" });
             Assert.Equal("A;B\nx;y\n", dm.datatable_to_SSV(dm.adjust_for_utc_offset(no_date, TimeSpan.FromHours(1))));

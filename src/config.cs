@@ -64,10 +64,11 @@ namespace EVTANEX
             // Cleared before reading so IDs from the file replace, not add to, the current list;
             // on a read failure the list stays empty.
             g.set_dev_ids_tb_contents(null);
+            StreamReader sw = null;
             try
             {
                 string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_config", "txt", false);
-                StreamReader sw = new StreamReader(folderPath);
+                sw = new StreamReader(folderPath);
                 string input_line;
                 while ((input_line = sw.ReadLine()) != null)
                 {
@@ -77,6 +78,7 @@ namespace EVTANEX
             }
             catch
             {
+                sw?.Close();
                 return 1;
             }
 

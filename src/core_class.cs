@@ -51,11 +51,12 @@ namespace EVTANEX
         {
             var IP_address_temp = new List<string>();
             var udp_port_temp = new List<string>();
+            StreamReader sr = null;
             try
             {
                 // Each line is "address,port"; a line without a comma throws and the whole read
                 // returns 1.
-                StreamReader sr = new StreamReader(get_file_name(g, "Inventory", "wireless device list", "csv", false));
+                sr = new StreamReader(get_file_name(g, "Inventory", "wireless device list", "csv", false));
                 {
                     string dev_temp;
                     while ((dev_temp = sr.ReadLine()) != null)
@@ -69,6 +70,7 @@ namespace EVTANEX
             }
             catch
             {
+                sr?.Close();
                 return 1; //error reading device IP list
             }
 

@@ -68,7 +68,6 @@ namespace EVTANEX.Tests
             Assert.Equal(1, new core_class().read_network_address_file(new globals_class(), ref addresses, ref ports));
             Assert.Equal(new[] { "127.0.0.1", "127.0.0.2" }, addresses);
             Assert.Equal(new[] { "5005", "5006" }, ports);
-            // the failed read leaves its reader open until it is collected
             File.Delete(list_file);
         }
 

@@ -45,10 +45,10 @@ namespace EVTANEX
             save_chart_context_menu.MenuItems.Add("Save all to CSV", new EventHandler(save_all_charts_to_CSV));
 
 
-            //remove any charts before drawing new ones
+            //dispose of any charts before drawing new ones; disposing a chart removes it from the page
             while (tp.Controls.Count > 8)
             {
-                tp.Controls.RemoveAt(tp.Controls.Count - 1);
+                tp.Controls[tp.Controls.Count - 1].Dispose();
             }
             // Lets the removal repaint before the slow device read below blocks the UI thread.
             Application.DoEvents();

@@ -102,13 +102,13 @@ namespace EVTANEX
                     //Check for the double [] array in the new database
                     if (temp.GetType().IsArray)
                     {
-                        // An empty array would make the Remove call below cut the comma that ends
-                        // the previous field.
+                        // An empty array adds no ';' to remove, so its field is left empty.
                         foreach (var x in (double[])temp)
                         {
                             dt_return = dt_return + x + ";";
                         }
-                        dt_return = dt_return.Remove(dt_return.Length - 1);
+                        if (((double[])temp).Length > 0)
+                            dt_return = dt_return.Remove(dt_return.Length - 1);
                     }
                     else
                     {

@@ -48,12 +48,12 @@ namespace EVTANEX
             }
             try
             {
-                SqlDataAdapter a = new SqlDataAdapter(query_string, sc);
-                DataSet s = new DataSet("sample");
+                SqlDataAdapter adapter = new SqlDataAdapter(query_string, sc);
+                DataSet ds = new DataSet("sample");
                 // Loading the schema and one row proves both the table and the column exist and
                 // can be read; return 2 covers either failure.
-                a.FillSchema(s, SchemaType.Source, "result_table1"); 
-                a.Fill(s, "result_table1");
+                adapter.FillSchema(ds, SchemaType.Source, "result_table1"); 
+                adapter.Fill(ds, "result_table1");
             }
             catch
             {

@@ -241,7 +241,7 @@ namespace EVTANEX
         /// </summary>
         public void save_all_charts_to_CSV(object sender, EventArgs e)
         {
-            //abbreviated version of the routne above, since the metadata has been added to every chart already
+            //abbreviated version of the routine above, since the metadata has been added to every chart already
             var saveFileDialog1 = new SaveFileDialog();
             saveFileDialog1.Filter = "CSV File|*.csv";
             saveFileDialog1.CheckFileExists = false;

@@ -39,8 +39,8 @@ namespace EVTANEX
         {
             try
             {
-                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_config", "txt", false);
-                StreamWriter sw = new StreamWriter(folderPath, false);
+                string file_path = core_c.get_file_name(g, "Inventory", "DALDAVEL_config", "txt", false);
+                StreamWriter sw = new StreamWriter(file_path, false);
                 sw.WriteLine("Irradiance Threshold Low," + g.get_irr_threshold_low());
 
                 // The ID text uses "\r\n" separators; empty entries are dropped so no blank
@@ -64,21 +64,21 @@ namespace EVTANEX
             // Cleared before reading so IDs from the file replace, not add to, the current list;
             // on a read failure the list stays empty.
             g.set_dev_ids_tb_contents(null);
-            StreamReader sw = null;
+            StreamReader sr = null;
             try
             {
-                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_config", "txt", false);
-                sw = new StreamReader(folderPath);
+                string file_path = core_c.get_file_name(g, "Inventory", "DALDAVEL_config", "txt", false);
+                sr = new StreamReader(file_path);
                 string input_line;
-                while ((input_line = sw.ReadLine()) != null)
+                while ((input_line = sr.ReadLine()) != null)
                 {
                     interpret_configuration_line(input_line);
                 }
-                sw.Close();
+                sr.Close();
             }
             catch
             {
-                sw?.Close();
+                sr?.Close();
                 return 1;
             }
 
@@ -89,16 +89,16 @@ namespace EVTANEX
         {
             try
             {
-                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_device_ids", "txt", false);
-                StreamReader sw = new StreamReader(folderPath);
+                string file_path = core_c.get_file_name(g, "Inventory", "DALDAVEL_device_ids", "txt", false);
+                StreamReader sr = new StreamReader(file_path);
                 // Cleared only once the file has opened, so a missing file keeps the current list.
                 g.set_dev_ids_tb_contents(null);
                 string input_line;
-                while ((input_line = sw.ReadLine()) != null)
+                while ((input_line = sr.ReadLine()) != null)
                 {
                     g.append_dev_ids_tb_contents(input_line + "\r\n");
                 }
-                sw.Close();
+                sr.Close();
             }
             catch
             {
@@ -111,8 +111,8 @@ namespace EVTANEX
         {
             try
             {
-                string folderPath = core_c.get_file_name(g, "Inventory", "DALDAVEL_device_ids", "txt", false);
-                StreamWriter sw = new StreamWriter(folderPath, false);
+                string file_path = core_c.get_file_name(g, "Inventory", "DALDAVEL_device_ids", "txt", false);
+                StreamWriter sw = new StreamWriter(file_path, false);
                 var dev_ids = g.get_dev_ids_tb_contents().Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).ToList();
                 for (int i = 0; i < dev_ids.Count; i++)
                 {

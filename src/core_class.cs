@@ -15,30 +15,30 @@ namespace EVTANEX
         {
         }
 
-        //returns a file path and name based on the subfolder and prexix.
+        //returns a file path and name based on the subfolder and prefix.
         public string get_file_name(globals_class glb, string sub_folder, string prefix, string extension, bool auto_file_name)
         {
             try
             {
                 // All files live under Documents/<home directory>/<sub_folder>; the folder is
                 // created on first use.
-                string d = System.IO.Path.Combine(System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), glb.get_home_directory()), sub_folder);
-                if (!System.IO.Directory.Exists(d))
+                string folder = System.IO.Path.Combine(System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.Personal), glb.get_home_directory()), sub_folder);
+                if (!System.IO.Directory.Exists(folder))
                 {
-                    System.IO.Directory.CreateDirectory(d);
+                    System.IO.Directory.CreateDirectory(folder);
                 }
-                string f; 
+                string file_name;
                 if (auto_file_name)
                 {
                     // Timestamped names, e.g. "log 05-Mar-2021 143210.csv", avoid colons, which
                     // are not allowed in Windows file names.
-                    f = prefix + " " + DateTime.Now.ToString("dd-MMM-yyyy HHmmss") + "." + extension;
+                    file_name = prefix + " " + DateTime.Now.ToString("dd-MMM-yyyy HHmmss") + "." + extension;
                 }
                 else
                 {
-                    f = prefix  + "." + extension;
+                    file_name = prefix  + "." + extension;
                 }
-                return System.IO.Path.Combine(d, f);
+                return System.IO.Path.Combine(folder, file_name);
             }
             catch
             {

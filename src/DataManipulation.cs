@@ -126,15 +126,12 @@ namespace EVTANEX
 
         public string dataset_to_CSV(DataSet ds)
         {
-            string dt = null;
-            int tables = ds.Tables.Count;
-            string[] csv_tables = new string[tables];
-            for (int i = 0; i < tables; i++)
+            string csv = null;
+            for (int i = 0; i < ds.Tables.Count; i++)
             {
-                csv_tables[i] = datatable_to_CSV(ds.Tables[i]);
-                dt += csv_tables[i];
+                csv += datatable_to_CSV(ds.Tables[i]);
             }
-            return dt;
+            return csv;
         }
 
         /// <summary>

@@ -132,7 +132,7 @@ namespace EVTANEX
         /// </summary>
         public void save_metadata_and_chart_to_CSV(object sender, EventArgs e)
         {
-            string dt = null;
+            string csv = null;
             core_class core_c = new core_class();
             var saveFileDialog1 = new SaveFileDialog();
             saveFileDialog1.Filter = "CSV File|*.csv";
@@ -151,7 +151,7 @@ namespace EVTANEX
                         // A title part without '=' makes var_split[1] throw, which lands in the
                         // catch and nothing is written.
                         string[] var_split = t.Trim().Split('=');
-                        dt += var_split[0] + "," + var_split[1] + "\n";
+                        csv += var_split[0] + "," + var_split[1] + "\n";
                         if (var_split[0] == "Dose Time")
                         {
                             // Only checks that the dose time parses as a number; the result is
@@ -167,8 +167,8 @@ namespace EVTANEX
                         ds.Tables[j].Columns[0].ColumnName = "Time(s)";
                         ds.Tables[j].Columns[1].ColumnName = "W/cm2";
                     }
-                    dt += core_c.dataset_to_CSV(ds);
-                    System.IO.File.WriteAllText(saveFileDialog1.FileName, dt);
+                    csv += core_c.dataset_to_CSV(ds);
+                    System.IO.File.WriteAllText(saveFileDialog1.FileName, csv);
                 }
                 catch
                 {
@@ -183,26 +183,26 @@ namespace EVTANEX
         /// </summary>
         private String CSV_metadata(int var_id)    //var id 0=add on num, 1=title, 2=date, 3=dose, 4=dose time, 5=peak irr
         {
-            string dt = null;
+            string csv = null;
             switch (var_id)
             {
                 case 0:
-                    dt = dt + "Add On Number,";
+                    csv = csv + "Add On Number,";
                     break;
                 case 1:
-                    dt = dt + "Add On Name,";
+                    csv = csv + "Add On Name,";
                     break;
                 case 2:
-                    dt = dt + "Acquisition Time Stamp,";
+                    csv = csv + "Acquisition Time Stamp,";
                     break;
                 case 3:
-                    dt = dt + "Dose,";
+                    csv = csv + "Dose,";
                     break;
                 case 4:
-                    dt = dt + "Dose Time,";
+                    csv = csv + "Dose Time,";
                     break;
                 case 5:
-                    dt = dt + "Peak Irradiance,";
+                    csv = csv + "Peak Irradiance,";
                     break;
             }
             for (int d = 0; d < bl_data.Count; d++)     //cycle through charts
@@ -210,30 +210,30 @@ namespace EVTANEX
                 switch (var_id)
                 {
                     case 0:
-                        dt = dt + bl_data[d].add_on_num.ToString();
+                        csv = csv + bl_data[d].add_on_num.ToString();
                         break;
                     case 1:
-                        dt += bl_data[d].add_on_name.Replace("\r", "");
+                        csv += bl_data[d].add_on_name.Replace("\r", "");
                         break;
                     case 2:
-                        dt = dt + bl_data[d].baseline_date.ToString();
+                        csv = csv + bl_data[d].baseline_date.ToString();
                         break;
                     case 3:
-                        dt = dt + bl_data[d].dose.ToString();
+                        csv = csv + bl_data[d].dose.ToString();
                         break;
                     case 4:
-                        dt = dt + bl_data[d].dose_time.ToString();
+                        csv = csv + bl_data[d].dose_time.ToString();
                         break;
                     case 5:
-                        dt = dt + bl_data[d].peak_irradiance.ToString();
+                        csv = csv + bl_data[d].peak_irradiance.ToString();
                         break;
                 }
                 if (d < bl_data.Count - 1)
                 {
-                    dt = dt + ",,";
+                    csv = csv + ",,";
                 }
             }
-            return dt;
+            return csv;
         }
         /// <summary>
         /// Writes all baselines side by side: metadata rows first, then one header row and one row

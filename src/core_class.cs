@@ -109,15 +109,12 @@ namespace EVTANEX
 
         public string dataset_to_CSV(System.Data.DataSet ds)
         {
-            string dt = null;
-            int tables = ds.Tables.Count;
-            string[] csv_tables = new string[tables];
-            for (int i = 0; i < tables; i++)
+            string csv = null;
+            for (int i = 0; i < ds.Tables.Count; i++)
             {
-                csv_tables[i] = datatable_to_CSV(ds.Tables[i]);
-                dt += csv_tables[i];
+                csv += datatable_to_CSV(ds.Tables[i]);
             }
-            return dt;
+            return csv;
         }
 
         public void save_chart_to_CSV(object sender, EventArgs e)
@@ -137,8 +134,8 @@ namespace EVTANEX
                         ds.Tables[j].Columns[0].ColumnName = "Time(s)";
                         ds.Tables[j].Columns[1].ColumnName = "W/cm2";
                     }
-                    string dt = dataset_to_CSV(ds);
-                    File.WriteAllText(saveFileDialog1.FileName, dt);
+                    string csv = dataset_to_CSV(ds);
+                    File.WriteAllText(saveFileDialog1.FileName, csv);
                 }
                 catch
                 {

@@ -86,11 +86,11 @@ namespace EVTANEX
             {
                 if (i != dt.Columns.Count - 1)
                 {
-                    dt_return += dt.Columns[i].ColumnName.ToString() + ",";
+                    dt_return += dt.Columns[i].ColumnName + ",";
                 }
                 else
                 {
-                    dt_return += dt.Columns[i].ColumnName.ToString() + "\n";
+                    dt_return += dt.Columns[i].ColumnName + "\n";
                 }
             }
             //Now to add all the records in the table
@@ -156,16 +156,13 @@ namespace EVTANEX
         }
         /// <summary>
         /// Shifts the first date/time column of every row by utc_offset, writing it back in
-        /// "yyyy-MM-dd HH:mm:ss" form. The input table is changed in place because dt_out is the
-        /// same object.
+        /// "yyyy-MM-dd HH:mm:ss" form. The input table is changed in place and returned.
         /// </summary>
         public DataTable adjust_for_utc_offset(DataTable dt, TimeSpan utc_offset) //shift back/forward rawdata time by utc offset amount
         {
             try
             {
 
-                DataTable dt_out = dt;
-                List<List<string>> dt_to_list = datatable_to_2D_list_of_strings(dt);
                 // Only the first row is checked for a date column; an empty table throws here and
                 // is returned unchanged.
                 string[] temp_array = dt.Rows[0].ItemArray.Select(x => x.ToString()).ToArray();
@@ -188,7 +185,7 @@ namespace EVTANEX
 
                 else
                 {
-                    foreach (DataRow x_row in dt_out.Rows)
+                    foreach (DataRow x_row in dt.Rows)
                     {
                         DateTime dt_1;
                         // A row whose date column is not a date stops the loop, leaving earlier
@@ -197,7 +194,7 @@ namespace EVTANEX
                             return dt;
                         x_row.SetField<string>(idx, dt_1.Add(utc_offset).ToString("yyyy-MM-dd HH:mm:ss"));   //shift the time by the utc offset -- this keeps the time in utc time
                     }
-                    return dt_out;
+                    return dt;
                 }
             }
             catch
@@ -226,7 +223,6 @@ namespace EVTANEX
             for (int i = 1; i < lines.Length - 1; i++)
             {
                 var col_values = lines[i].Split(',');
-                List<string> data_temp = col_values.ToList();
                 // A row with more fields than there are columns throws; fewer fields leave the
                 // remaining columns null.
                 datatable_return.Rows.Add(col_values);

@@ -330,14 +330,10 @@ namespace EVTANEX
                 bl_in.y_values = new List<double>();
                 for (int d = 0; d < 250; d++)
                 {
-                    double x_temp;
-                    double y_temp;
                     // Samples are spread evenly from 0 to dose_time inclusive; with dose_time 5,
                     // point 249 is at 5.0 s and point 1 at about 0.0201 s.
-                    x_temp = (d / 249.0) * bl_in.dose_time;
-                    y_temp = Convert.ToDouble(col_info[d + 7]);
-                    bl_in.x_values.Add(x_temp);
-                    bl_in.y_values.Add(y_temp);
+                    bl_in.x_values.Add((d / 249.0) * bl_in.dose_time);
+                    bl_in.y_values.Add(Convert.ToDouble(col_info[d + 7]));
                 }
             }
             catch
